@@ -1,0 +1,15 @@
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using Jalredex.PlusLoader.Service.Repositry;
+using Jalredex.PlusLoader.Service.Helper;
+namespace Jalredex.PlusLoader.Service
+{
+    public class GaugeService : IGaugeService
+    {
+        public bool AddGaugeConstant(Jalredex.PlusLoader.Service.Repositry.GaugeConstant gaugeconstant)
+        {
+
+            return Repositry.SoloServerRespositry.UploadConstant(gaugeconstant);
+        }
+    }
+}
