@@ -37,7 +37,7 @@ namespace Jalredex.PlusLoader.Service.Stubs
                 DbConstantExpression constant = clause.Value as DbConstantExpression;
                 columns[i] = Quote(((DbPropertyExpression)clause.Property).Property.Name);
                 values[i] = "@p" + i;
-                command.Parameters.AddWithValue(values[i], constant == null || constant.Value == null ? DBNull.Value : constant.Value);
+                command.Parameters.AddWithValue(values[i], constant?.Value ?? DBNull.Value);
             }
             EntitySetBase table = ((DbScanExpression)insert.Target.Expression).Target;
             command.CommandText = "INSERT INTO " + Quote(table.Table ?? table.Name)
