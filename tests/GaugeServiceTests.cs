@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using Jalredex.PlusLoader.Service.Repositry;
 using Xunit;
@@ -50,13 +51,23 @@ namespace Jalredex.PlusLoader.Service.Tests
             string second = UniqueSerialNumber();
 
             Assert.True(new GaugeService().AddGaugeConstant(Constant(first, "2026-12-01 10:30:00")));
-            Assert.True(new GaugeService().AddGaugeConstant(Constant(second, "")));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(new GaugeService().AddGaugeConstant(Constant(second, "")));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             object[] row = ReadRow(first);
             Assert.Equal(new object[] { new DateTime(2026, 12, 1, 10, 30, 0), 7, "Acme", 42, 0.123457m, 1.23457m, 0.1234567m }, row.Skip(1));
             object[] next = ReadRow(second);
             Assert.True((int)next[0] > (int)row[0]);
             Assert.Equal(DBNull.Value, next[1]);
+            Assert.Equal(row.Skip(2), next.Skip(2));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Jalredex.PlusLoader.Service.Repositry
 {
@@ -186,10 +187,30 @@ namespace Jalredex.PlusLoader.Service.Repositry
             result.ThinLayerR1 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[52]) ? "0" : constantList[52]);
             result.ThinLayerP2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[53]) ? "0" : constantList[53]);
             result.ThinLayerQ2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[54]) ? "0" : constantList[54]);
-            result.ThinLayerR2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[55]) ? "0" : (decimal.TryParse(constantList[55], out temp) ? constantList[55] : "0"));
+            result.ThinLayerR2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[55]) ? "0" : (decimal.TryParse(constantList[55], NumberStyles.Number, CultureInfo.InvariantCulture, out temp) ? constantList[55] : "0"));
 
             return result;
 
+        }
+
+        // A comma-separated line can't hold a decimal comma: ConvertToPlusloaderCalibration reads its numbers and dates
+        // through this Convert, in the invariant culture, in place of System.Convert, which follows the server's culture.
+        private static class Convert
+        {
+            public static decimal ToDecimal(string value)
+            {
+                return System.Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+            }
+
+            public static DateTime ToDateTime(string value)
+            {
+                return System.Convert.ToDateTime(value, CultureInfo.InvariantCulture);
+            }
+
+            public static int ToInt32(decimal value)
+            {
+                return System.Convert.ToInt32(value);
+            }
         }
 
     }
