@@ -6,10 +6,10 @@ namespace Jalredex.PlusLoader.Service
 {
     public class GaugeService : IGaugeService
     {
-        public bool AddGaugeConstant(Jalredex.PlusLoader.Service.Repositry.GaugeConstant gaugeconstant)
+        public bool AddGaugeConstant(GaugeConstant gaugeconstant)
         {
 
-            return Repositry.SoloServerRespositry.UploadConstant(gaugeconstant);
+            return SoloServerRespositry.UploadConstant(gaugeconstant);
         }
     }
 }
