@@ -100,8 +100,7 @@ namespace Jalredex.PlusLoader.Service.Repositry
     {
         public static bool UploadConstant(GaugeConstant gaugeConstant)
         {
-            PlusloaderCalibration calibration = new Repositry.PlusloaderCalibration();
-            calibration = ConvertToPlusloaderCalibration(gaugeConstant);
+            PlusloaderCalibration calibration = ConvertToPlusloaderCalibration(gaugeConstant);
             using (PlusLoaderConstantsEntities entities = new PlusLoaderConstantsEntities())
             {
                 try
