@@ -129,10 +129,9 @@ namespace Jalredex.PlusLoader.Service.Repositry
             result.CustomerName = gaugeConstant.CustomerName;
             result.UserDefinedNumber = gaugeConstant.UserDefinedNumber;
             result.CustomerID = gaugeConstant.CustomerID;
-            decimal temp;
 
 
-            result.Date = !string.IsNullOrEmpty(constantList[1]) ? Convert.ToDateTime(constantList[1].ToString()) : (Nullable<DateTime>)null;
+            result.Date = !string.IsNullOrEmpty(constantList[1]) ? Convert.ToDateTime(constantList[1]) : (Nullable<DateTime>)null;
 
             result.DensitySystem1 = Convert.ToInt32(Convert.ToDecimal(string.IsNullOrEmpty(constantList[3]) ? "0" : constantList[3]));
             result.DensitySystem2 = Convert.ToInt32(Convert.ToDecimal(string.IsNullOrEmpty(constantList[4]) ? "0" : constantList[4]));
@@ -186,7 +185,7 @@ namespace Jalredex.PlusLoader.Service.Repositry
             result.ThinLayerR1 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[52]) ? "0" : constantList[52]);
             result.ThinLayerP2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[53]) ? "0" : constantList[53]);
             result.ThinLayerQ2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[54]) ? "0" : constantList[54]);
-            result.ThinLayerR2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[55]) ? "0" : (decimal.TryParse(constantList[55], NumberStyles.Number, CultureInfo.InvariantCulture, out temp) ? constantList[55] : "0"));
+            result.ThinLayerR2 = Convert.ToDecimal(string.IsNullOrEmpty(constantList[55]) ? "0" : (decimal.TryParse(constantList[55], NumberStyles.Number, CultureInfo.InvariantCulture, out _) ? constantList[55] : "0"));
 
             return result;
 
