@@ -110,7 +110,7 @@ namespace Jalredex.PlusLoader.Service.Repositry
                     return true;
 
                 }
-                catch (Exception er)
+                catch (Exception)
                 {
                     throw;
                 }
